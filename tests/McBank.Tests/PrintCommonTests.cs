@@ -18,7 +18,7 @@ namespace McBank.Tests
     {
         const string Paper = "650000000000000000000f01";
         // A question with four short answers, its place on the paper (answers printed 3, 1, 4, 2), and a
-        // group question with two children, both on the paper.
+        // group question with two children, all three on the paper.
         const string Quest = "INSERT INTO Question (QuestionID, QuestionNbr, Question, NoOfAnswers, MaxAnswerLen, TheAnswer, Answer1, Answer2, Answer3, Answer4) VALUES ('6500000000000000000000a1', 't01', 'Q', 4, 40, 2, '<1>', '<2>', '<3>', '<4>');";
         const string OnPaper = "INSERT INTO PaperContent VALUES ('" + Paper + "', '6500000000000000000000a1', 1, 3, 1, 4, 2, 5);";
         const string Group = "INSERT INTO Question (QuestionID, ParentID, QuestionNbr, Question, NoOfChildren, ChildYN, ChildOrderNo, NoOfAnswers, MaxAnswerLen, TheAnswer, Answer1, Answer2) VALUES "
