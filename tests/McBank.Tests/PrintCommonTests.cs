@@ -175,13 +175,18 @@ namespace McBank.Tests
         [Fact]
         public void NumberingFollowsPrintNbr()
         {
-            Bank(Quest + "INSERT INTO Question (QuestionID, QuestionNbr, Question, ChildYN, ChildOrderNo, NoOfAnswers, MaxAnswerLen, Answer1) VALUES ('6500000000000000000000b1', 'c1', '(<1>) C', 1, 1, 1, 40, 'a');");
-            DataRow quest = Row("SELECT * FROM Question WHERE ChildYN = 0"), child = Row("SELECT * FROM Question WHERE ChildYN = 1");
+            Bank(Quest + Group + "INSERT INTO Question (QuestionID, QuestionNbr, Question, ChildYN, ChildOrderNo, NoOfAnswers, MaxAnswerLen, Answer1) VALUES ('6500000000000000000000c1', 'c1', '(<1>) C', 1, 1, 1, 40, 'a');");
+            DataRow quest = Row("SELECT * FROM Question WHERE QuestionNbr = 't01'"), child = Row("SELECT * FROM Question WHERE QuestionNbr = 'c1'");
             Assert.StartsWith("Q\r", Print(quest, 3, 0));
             Assert.StartsWith("Câu 3 (T01): Q\r", Print(quest, 3, 1));
             Assert.StartsWith("Câu 3: Q\r", Print(quest, 3, 2));
             Assert.StartsWith("T01: Q\r", Print(quest, 0, 2));
             Assert.StartsWith("Câu 3:  C\r", Print(child, 3, 0));
+            // A group's code header is bold; its text after it is not.
+            doc = new Document();
+            PrintCommon.M_PrintExamQuest(doc, Row("SELECT * FROM Question WHERE NoOfChildren = 2"), 5, false, 1);
+            Assert.StartsWith("\rG1[2]\rCâu 5 và 6 (5-6):\rCâu 5:", doc.Content.Text);
+            Assert.Equal(new[] { 1, 0 }, new[] { At("G1", 2).Font.Bold, At("và", 2).Font.Bold });
         }
 
         [Fact]
