@@ -7,8 +7,7 @@ namespace Microsoft.Office.Interop.Word
 {
     public class Tables : Items<Table>
     {
-        readonly Document document;
-        internal Tables(Document document) : base(document.tables) { this.document = document; }
+        internal Tables(Document document) : base(document.tables) { }
 
         /// <summary>The table replaces the range's text; a paragraph mark at its end stays, after the table.</summary>
         public Table Add(Range Range, int NumRows, int NumColumns, ref object DefaultTableBehavior, ref object AutoFitBehavior)
@@ -89,7 +88,7 @@ namespace Microsoft.Office.Interop.Word
             this.span = span;
         }
 
-        internal string Content => span.Text.Substring(0, span.Text.Length - 1);
+        internal string Content => span.Document.text.Substring(span.Start, span.End - span.Start - 1);
         public Range Range => new Range(span.Document, span.Start, span.End);
         public float LeftPadding { get; set; }
         public float RightPadding { get; set; }
