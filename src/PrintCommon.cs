@@ -186,7 +186,7 @@ namespace McBank.Print
             {
                 try
                 {
-                    ansPos = new int[] { StringFunctions.ParseInt(quest["a1"], 0), StringFunctions.ParseInt(quest["a2"], 0), StringFunctions.ParseInt(quest["a3"], 0), StringFunctions.ParseInt(quest["a4"], 0), StringFunctions.ParseInt(quest["a5"], 0) };
+                    ansPos = new int[] { Convert.ToInt32(quest["a1"]), Convert.ToInt32(quest["a2"]), Convert.ToInt32(quest["a3"]), Convert.ToInt32(quest["a4"]), Convert.ToInt32(quest["a5"]) };
                 }
                 catch
                 {
@@ -248,8 +248,8 @@ namespace McBank.Print
         }
         /// <summary>
         /// Prints a question for an online form: each answer gets its own table row with an HTML
-        /// option button. Unlike the exam version, the fields are converted directly, so a null or
-        /// missing a1..a5 throws here instead of falling back.
+        /// option button. Unlike the exam version, a null or missing a1..a5 throws here instead of
+        /// falling back.
         /// </summary>
         public static void S_PrintWeb(Document oDoc, DataRow quest, int questNo)
         {
@@ -410,7 +410,7 @@ namespace McBank.Print
                 string sqlSubj = "";
                 if (paper != ObjectId.Empty)
                     sqlSubj = " And SubjectID=@1";
-                childData = DbConnect.Select("Select * From Question Where ParentID=@0 " + sqlSubj + " Order By ChildOrderNo", McBank.TreeHelper.ToolTipProvider.conn, quest["QuestionID"], paper);
+                childData = DbConnect.Select("Select * From Question Where ParentID=@0 " + sqlSubj + " Order By ChildOrderNo", McBank.TreeHelper.ToolTipProvider.conn, quest["QuestionID"], quest["SubjectID"]);
             }
             NewLine(oDoc);
             for (int i = 0; i < childData.Rows.Count; i++)
@@ -483,13 +483,13 @@ namespace McBank.Print
             }
             else
             {
-                rows = NoOfAns / cols + NoOfAns % cols;
+                rows = NoOfAns / cols + (NoOfAns % cols > 0 ? 1 : 0);
                 if (cols == 3 && NoOfAns == 4) { cols = 2; rows = 2; }
             }
             double colWidth = PageWidth / (double)cols;
 
             Range range = oDoc.Paragraphs.Last.Range;
-            object oMissing = WdDefaultListBehavior.wdWord10ListBehavior;
+            object oMissing = WdDefaultTableBehavior.wdWord9TableBehavior;
             object behavior = WdAutoFitBehavior.wdAutoFitFixed;
             Table ansTable = oDoc.Tables.Add(range, rows, cols, ref oMissing, ref behavior);
             ansTable.Borders.Enable = 0;
@@ -514,8 +514,8 @@ namespace McBank.Print
             }
             else
             {
-                // Example: with 5 answers in 2 columns, rows is 5/2 + 5%2 = 3.
-                rows = NoOfAns / cols + NoOfAns % cols;
+                // Example: with 5 answers in 2 columns, rows is 5/2 + 1 = 3.
+                rows = NoOfAns / cols + (NoOfAns % cols > 0 ? 1 : 0);
                 // Four answers in three columns would leave one alone on a second row, so they are
                 // set 2 by 2 instead.
                 if (cols == 3 && NoOfAns == 4) { cols = 2; rows = 2; }                
@@ -710,7 +710,7 @@ namespace McBank.Print
             {
                 index = Convert.ToInt32(child["ChildOrderNo"]);
                 table.Cell(index + 2, 1).Range.Text = index.AsString();
-                if (child["TheAnswer"].AsString() != "0")
+                if (child["TheAnswer"] != DBNull.Value && child["TheAnswer"].AsString() != "0")
                 {
                     table.Cell(index + 2, 2).Range.Text = AnswerHelper.ChangeToABC(Convert.ToInt32(child["TheAnswer"]));
                 }

@@ -15,8 +15,7 @@ CREATE TABLE Question (
 -- A paper's questions in order, with the printed order of their answers.
 CREATE TABLE PaperContent (
     PaperID TEXT, QuestionID TEXT, OrderNo INTEGER,
-    a1 INTEGER NOT NULL DEFAULT 0, a2 INTEGER NOT NULL DEFAULT 0, a3 INTEGER NOT NULL DEFAULT 0,
-    a4 INTEGER NOT NULL DEFAULT 0, a5 INTEGER NOT NULL DEFAULT 0,
+    a1 INTEGER, a2 INTEGER, a3 INTEGER, a4 INTEGER, a5 INTEGER,
     PRIMARY KEY (PaperID, QuestionID));
 
 CREATE TABLE SamplePaperGroup (PaperID TEXT, GroupNo TEXT, Content BLOB, PRIMARY KEY (PaperID, GroupNo));

@@ -7,7 +7,6 @@ namespace Microsoft.Office.Interop.Word
     public enum WdCellVerticalAlignment { wdCellAlignVerticalTop, wdCellAlignVerticalCenter }
     public enum WdAutoFitBehavior { wdAutoFitFixed, wdAutoFitContent, wdAutoFitWindow }
     public enum WdDefaultTableBehavior { wdWord9TableBehavior }
-    public enum WdDefaultListBehavior { wdWord10ListBehavior }
     public enum WdTableFieldSeparator { wdSeparateByTabs }
     public enum WdCollapseDirection { wdCollapseStart, wdCollapseEnd }
     public enum WdBreakType { wdPageBreak }

@@ -129,6 +129,11 @@ namespace McBank.Tests
             Table children = doc.Tables[2];
             Assert.Equal(new[] { "1", "A", "", "2", "B", "x" },
                 new[] { CellText(children, 3, 1), CellText(children, 3, 2), CellText(children, 3, 3), CellText(children, 4, 1), CellText(children, 4, 2), CellText(children, 4, 3) });
+            // A child without a stored answer leaves its cell empty.
+            using (var cmd = new SQLiteCommand("UPDATE Question SET TheAnswer = NULL WHERE ChildOrderNo = 2", ToolTipProvider.conn)) cmd.ExecuteNonQuery();
+            doc = new Document();
+            PrintCommon.M_PrintQuestionInfo(doc, new ObjectId("6500000000000000000000b0"));
+            Assert.Equal("", CellText(doc.Tables[2], 4, 2));
         }
 
         [Fact]
@@ -187,14 +192,20 @@ namespace McBank.Tests
             PrintCommon.M_PrintExamQuest(doc, Row("SELECT * FROM Question WHERE NoOfChildren = 2"), 5, false, 1);
             Assert.StartsWith("\rG1[2]\rCâu 5 và 6 (5-6):\rCâu 5:", doc.Content.Text);
             Assert.Equal(new[] { 1, 0 }, new[] { At("G1", 2).Font.Bold, At("và", 2).Font.Bold });
+            // Unnumbered, a group on a paper takes its children of the same subject from the bank.
+            using (var cmd = new SQLiteCommand("UPDATE Question SET SubjectID = '650000000000000000000001'", ToolTipProvider.conn)) cmd.ExecuteNonQuery();
+            doc = new Document();
+            PrintCommon.M_PrintExamQuest(doc, Row("SELECT * FROM vPrintPaperContent WHERE NoOfChildren = 2"), 5, false, 0);
+            Assert.Equal("\rCâu 5 và 6 (5-6):\rCâu 5:  X?\rA. x1\tB. x2\rCâu 6: \tA. y1\tB. y2\r\r", doc.Content.Text);
         }
 
         [Fact]
         public void AnswersFollowThePaperOrderOrFallBackToTheirOwn()
         {
-            Bank(Quest + OnPaper);
-            DataRow onPaper = Row("SELECT * FROM vPrintPaperContent"), inBank = Row("SELECT * FROM Question");
+            Bank(Quest + OnPaper + "INSERT INTO PaperContent (PaperID, QuestionID, OrderNo) VALUES ('650000000000000000000f02', '6500000000000000000000a1', 1);");
+            DataRow onPaper = Row("SELECT * FROM vPrintPaperContent WHERE a1 = 3"), inBank = Row("SELECT * FROM Question");
             Assert.EndsWith("A. <3>\tB. <1>\tC. <4>\tD. <2>\r\r", Print(onPaper, 1, 2));
+            Assert.EndsWith("A. <1>\tB. <2>\tC. <3>\tD. <4>\r\r", Print(Row("SELECT * FROM vPrintPaperContent WHERE a1 IS NULL"), 1, 2));
             Assert.EndsWith("A. <1>\tB. <2>\tC. <3>\tD. <4>\r\r", Print(onPaper, 1, 0));
             Assert.EndsWith("A. <1>\tB. <2>\tC. <3>\tD. <4>\r\r", Print(inBank, 1, 2));
         }
