@@ -39,7 +39,7 @@ namespace Microsoft.Office.Interop.Word
         internal static readonly char[] ParagraphEnds = { '\r', '\a' };
         internal string text = "\r";
         internal readonly List<Format> formats = new List<Format> { new Format() };
-        internal readonly List<Range> ranges = new List<Range>();
+        internal readonly List<WeakReference<Range>> ranges = new List<WeakReference<Range>>();
         internal readonly List<Table> tables = new List<Table>();
         internal readonly List<InlineShape> controls = new List<InlineShape>();
 
@@ -59,7 +59,7 @@ namespace Microsoft.Office.Interop.Word
             text = text.Insert(p, s);
             Format format = formats[p];
             formats.InsertRange(p, s.Select(c => format.Clone()));
-            foreach (Range r in ranges)
+            foreach (Range r in Live())
             {
                 if (p < r.Start) r.SetRange(r.Start + s.Length, r.End + s.Length);
                 else if (p == r.Start || p < r.End) r.End += s.Length;
@@ -72,7 +72,15 @@ namespace Microsoft.Office.Interop.Word
             text = text.Remove(start, end - start);
             formats.RemoveRange(start, end - start);
             Func<int, int> map = x => x <= start ? x : x >= end ? x - (end - start) : start;
-            foreach (Range r in ranges) r.SetRange(map(r.Start), map(r.End));
+            foreach (Range r in Live()) r.SetRange(map(r.Start), map(r.End));
+        }
+
+        /// <summary>The ranges that someone still holds; the ones no longer held are let go.</summary>
+        IEnumerable<Range> Live()
+        {
+            ranges.RemoveAll(w => !w.TryGetTarget(out _));
+            foreach (WeakReference<Range> w in ranges)
+                if (w.TryGetTarget(out Range r)) yield return r;
         }
 
         internal void Put(int p, char c) { text = text.Remove(p, 1).Insert(p, c.ToString()); }

@@ -12,7 +12,7 @@ namespace Microsoft.Office.Interop.Word
         {
             Document = document;
             SetRange(start, end);
-            document.ranges.Add(this);
+            document.ranges.Add(new WeakReference<Range>(this));
         }
 
         int start, end;
