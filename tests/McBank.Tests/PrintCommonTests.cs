@@ -37,8 +37,10 @@ namespace McBank.Tests
         {
             ToolTipProvider.conn = new SQLiteConnection("Data Source=:memory:");
             ToolTipProvider.conn.Open();
-            using (var cmd = new SQLiteCommand(File.ReadAllText("Schema.sql") + rows, ToolTipProvider.conn)) cmd.ExecuteNonQuery();
+            Run(File.ReadAllText("Schema.sql") + rows);
         }
+
+        static void Run(string sql) { using (var cmd = new SQLiteCommand(sql, ToolTipProvider.conn)) cmd.ExecuteNonQuery(); }
 
         static DataRow Row(string sql) { return DbConnect.Select(sql).Rows[0]; }
 
@@ -130,7 +132,7 @@ namespace McBank.Tests
             Assert.Equal(new[] { "1", "A", "", "2", "B", "x" },
                 new[] { CellText(children, 3, 1), CellText(children, 3, 2), CellText(children, 3, 3), CellText(children, 4, 1), CellText(children, 4, 2), CellText(children, 4, 3) });
             // A child without a stored answer leaves its cell empty.
-            using (var cmd = new SQLiteCommand("UPDATE Question SET TheAnswer = NULL WHERE ChildOrderNo = 2", ToolTipProvider.conn)) cmd.ExecuteNonQuery();
+            Run("UPDATE Question SET TheAnswer = NULL WHERE ChildOrderNo = 2");
             doc = new Document();
             PrintCommon.M_PrintQuestionInfo(doc, new ObjectId("6500000000000000000000b0"));
             Assert.Equal("", CellText(doc.Tables[2], 4, 2));
@@ -193,7 +195,7 @@ namespace McBank.Tests
             Assert.StartsWith("\rG1[2]\rCâu 5 và 6 (5-6):\rCâu 5:", doc.Content.Text);
             Assert.Equal(new[] { 1, 0 }, new[] { At("G1", 2).Font.Bold, At("và", 2).Font.Bold });
             // Unnumbered, a group on a paper takes its children of the same subject from the bank.
-            using (var cmd = new SQLiteCommand("UPDATE Question SET SubjectID = '650000000000000000000001'", ToolTipProvider.conn)) cmd.ExecuteNonQuery();
+            Run("UPDATE Question SET SubjectID = '650000000000000000000001'");
             doc = new Document();
             PrintCommon.M_PrintExamQuest(doc, Row("SELECT * FROM vPrintPaperContent WHERE NoOfChildren = 2"), 5, false, 0);
             Assert.Equal("\rCâu 5 và 6 (5-6):\rCâu 5:  X?\rA. x1\tB. x2\rCâu 6: \tA. y1\tB. y2\r\r", doc.Content.Text);
@@ -218,7 +220,7 @@ namespace McBank.Tests
             Assert.Equal("Câu 6: \tA. <1>\tB. <2>\r\r", Print(Row("SELECT * FROM Question WHERE QuestionNbr = 'c2'"), 6, 2));
             Assert.Equal(1, At("Câu 6:", 6).Font.Bold);
             // Four answers that fit three columns are set 2 by 2.
-            using (var cmd = new SQLiteCommand("UPDATE Question SET MaxAnswerLen = 130", ToolTipProvider.conn)) cmd.ExecuteNonQuery();
+            Run("UPDATE Question SET MaxAnswerLen = 130");
             Assert.Equal("Câu 1: Q\rA. <1>\tB. <2>\rC. <3>\tD. <4>\r\r", Print(Row("SELECT * FROM Question WHERE QuestionNbr = 't01'"), 1, 2));
             // Without printed choices only the answer letter follows, underlined.
             Assert.Equal("Câu 2: E\r\rĐáp án: C\r", Print(Row("SELECT * FROM Question WHERE QuestionNbr = 'e1'"), 2, 2));
