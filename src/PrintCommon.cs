@@ -757,27 +757,27 @@ namespace McBank.Print
             findAndReplaceTextInDocument(range, textFind, textReplace);
         }
         /// <summary>
-        /// Replace-all with wildcards enabled, so brackets in tokens such as "[&lt;1&gt;]" are
-        /// wildcard syntax. When Execute fails, ExecuteOld is tried; if that also fails, the stack
-        /// trace is shown and shapes are skipped.
+        /// Replace-all, searching forward and wrapping, without wildcards, so tokens such as
+        /// "[&lt;1&gt;]" are found as typed. When Execute fails, ExecuteOld is tried; if that also
+        /// fails, the stack trace is shown and shapes are skipped.
         /// </summary>
         static void findAndReplaceTextInDocument(Range range, string textFind, string textReplace)
         {
             object findText = textFind;
             object replaceWithText = textReplace;
-            object matchCase = WdFindWrap.wdFindContinue;
+            object wrap = WdFindWrap.wdFindContinue;
             object replace = WdReplace.wdReplaceAll;
             object missing = false;
-            object matchWildcards = true;
+            object forward = true;
             try
             {
-                range.Find.Execute(ref findText, ref missing, ref missing, ref missing, ref missing, ref missing, ref matchWildcards, ref matchCase, ref missing, ref replaceWithText, ref replace, ref missing, ref missing, ref missing, ref missing);
+                range.Find.Execute(ref findText, ref missing, ref missing, ref missing, ref missing, ref missing, ref forward, ref wrap, ref missing, ref replaceWithText, ref replace, ref missing, ref missing, ref missing, ref missing);
             }
             catch
             {
                 try
                 {
-                    range.Find.ExecuteOld(ref findText, ref missing, ref missing, ref missing, ref missing, ref missing, ref matchWildcards, ref matchCase, ref missing, ref replaceWithText, ref replace);
+                    range.Find.ExecuteOld(ref findText, ref missing, ref missing, ref missing, ref missing, ref missing, ref forward, ref wrap, ref missing, ref replaceWithText, ref replace);
                 }
                 catch(Exception xe)
                 {
@@ -795,11 +795,11 @@ namespace McBank.Print
                     Range shapeRange = myShape.TextFrame.TextRange;                    
                     try
                     {                        
-                        shapeRange.Find.Execute(ref findText, ref missing, ref missing, ref missing, ref missing, ref missing, ref matchWildcards, ref matchCase, ref missing, ref replaceWithText, ref replace, ref missing, ref missing, ref missing, ref missing);
+                        shapeRange.Find.Execute(ref findText, ref missing, ref missing, ref missing, ref missing, ref missing, ref forward, ref wrap, ref missing, ref replaceWithText, ref replace, ref missing, ref missing, ref missing, ref missing);
                     }
                     catch
                     {                        
-                        shapeRange.Find.ExecuteOld(ref findText, ref missing, ref missing, ref missing, ref missing, ref missing, ref matchWildcards, ref matchCase, ref missing, ref replaceWithText, ref replace);
+                        shapeRange.Find.ExecuteOld(ref findText, ref missing, ref missing, ref missing, ref missing, ref missing, ref forward, ref wrap, ref missing, ref replaceWithText, ref replace);
                     }
                 }
             }
