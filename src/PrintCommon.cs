@@ -236,9 +236,9 @@ namespace McBank.Print
             // line.
             if (Config.ReadStrSetting("AnswerTable") != "1" || answerSpace > 0)
             {
-                oMissing = WdTableFieldSeparator.wdSeparateByTabs;
+                object separator = WdTableFieldSeparator.wdSeparateByTabs;
                 object oMissing2 = null;
-                range = ansTable.ConvertToText(ref oMissing, ref oMissing2);
+                range = ansTable.ConvertToText(ref separator, ref oMissing2);
                 if (answerSpace > 0) range.Paragraphs.SpaceBefore = PublicVars.SpaceBeforeSQuestion;
             }
             // Only a standalone answer block gets the indent; with a number column the number
@@ -292,8 +292,8 @@ namespace McBank.Print
             ansTable = range.Tables.Add(range.Paragraphs.Last.Range, rows, cols, ref oMissing, ref behavior);
             int[] ansPos = new int[] { Convert.ToInt32(quest["a1"]), Convert.ToInt32(quest["a2"]), Convert.ToInt32(quest["a3"]), Convert.ToInt32(quest["a4"]), Convert.ToInt32(quest["a5"]) };
             Range cell;
-            object CLASSTYPE = "Forms.HTML:Option.1";            
-            object classTypeObj;
+            object classType = "Forms.HTML:Option.1";            
+            object anchor;
             for (int i = 1; i <= totAns; i++)
             {
                 ansTable.Cell(i, 1).LeftPadding = 0;
@@ -315,19 +315,19 @@ namespace McBank.Print
                 // Takes the whole cell range again, because the range above was narrowed to the
                 // prefix.
                 cell = ansTable.Cell(i, 1).Range;
-                classTypeObj = cell;
-                object ocheckBox2 = cell.InlineShapes.AddOLEControl(ref CLASSTYPE, ref classTypeObj).OLEFormat.Object;
+                anchor = cell;
+                object optionButton = cell.InlineShapes.AddOLEControl(ref classType, ref anchor).OLEFormat.Object;
                 // All options of one question share the HTML name "Q<no>_<orderno>", so a browser
                 // groups them and allows only one choice. Value carries the 1-based printed
                 // position.
-                ocheckBox2.GetType().InvokeMember("HTMLName", BindingFlags.SetProperty, null, ocheckBox2, new object[] { "Q" + questNo.AsString() + "_" + quest["orderno"].AsString() });
-                ocheckBox2.GetType().InvokeMember("Value", BindingFlags.SetProperty, null, ocheckBox2, new object[] { i.AsString() });
+                optionButton.GetType().InvokeMember("HTMLName", BindingFlags.SetProperty, null, optionButton, new object[] { "Q" + questNo.AsString() + "_" + quest["orderno"].AsString() });
+                optionButton.GetType().InvokeMember("Value", BindingFlags.SetProperty, null, optionButton, new object[] { i.AsString() });
             }
             if (Config.ReadStrSetting("AnswerTable") != "1")
             {
-                oMissing = WdTableFieldSeparator.wdSeparateByTabs;
+                object separator = WdTableFieldSeparator.wdSeparateByTabs;
                 object oMissing2 = null;
-                range = ansTable.ConvertToText(ref oMissing, ref oMissing2);
+                range = ansTable.ConvertToText(ref separator, ref oMissing2);
             }
             range.Paragraphs.FirstLineIndent = leftIndent;
         }
@@ -489,9 +489,9 @@ namespace McBank.Print
             double colWidth = PageWidth / (double)cols;
 
             Range range = oDoc.Paragraphs.Last.Range;
-            object oMissing = WdDefaultTableBehavior.wdWord9TableBehavior;
+            object defaultBehavior = WdDefaultTableBehavior.wdWord9TableBehavior;
             object behavior = WdAutoFitBehavior.wdAutoFitFixed;
-            Table ansTable = oDoc.Tables.Add(range, rows, cols, ref oMissing, ref behavior);
+            Table ansTable = oDoc.Tables.Add(range, rows, cols, ref defaultBehavior, ref behavior);
             ansTable.Borders.Enable = 0;
             foreach (Column c in ansTable.Columns) c.Width = Convert.ToSingle(colWidth);
             return ansTable;
@@ -570,9 +570,9 @@ namespace McBank.Print
                 mLableFont.Name = "Times New Roman";
                 mLableFont.Size = 12;
                 mLableFont.Bold = 1;
-                object oMissing = WdDefaultTableBehavior.wdWord9TableBehavior;
+                object defaultBehavior = WdDefaultTableBehavior.wdWord9TableBehavior;
                 object behavior = WdAutoFitBehavior.wdAutoFitWindow;
-                var table = oDoc.Tables.Add(range, 20, 4, ref oMissing, ref behavior);
+                var table = oDoc.Tables.Add(range, 20, 4, ref defaultBehavior, ref behavior);
                 table.Borders.Enable = 0;
                 table.Columns[1].Width = (oDoc.Application.CentimetersToPoints(6f));
                 table.Columns[2].Width = (oDoc.Application.CentimetersToPoints(3f));
@@ -661,7 +661,7 @@ namespace McBank.Print
         public static void M_PrintQuestionInfo(Document oDoc, ObjectId questId)
         {
             S_PrintQuestionInfo(oDoc, questId);
-            DataTable dtable2 = DbConnect.Select("Select * From Question Where ParentID=@0 Order by ChildOrderNo", McBank.TreeHelper.ToolTipProvider.conn, questId);
+            DataTable children = DbConnect.Select("Select * From Question Where ParentID=@0 Order by ChildOrderNo", McBank.TreeHelper.ToolTipProvider.conn, questId);
             Font mLableFont = new Font()
             {
                 Name = "Times New Roman",
@@ -674,11 +674,11 @@ namespace McBank.Print
             range.Font.Bold = 1;
             NewLine(oDoc);
             range = oDoc.Paragraphs.Last.Range;
-            object oMissing = WdDefaultTableBehavior.wdWord9TableBehavior;
+            object defaultBehavior = WdDefaultTableBehavior.wdWord9TableBehavior;
             object behavior = WdAutoFitBehavior.wdAutoFitWindow;
             // Two header rows come first, so a child's row is ChildOrderNo+2. ChildOrderNo values
             // must run from 1 to the child count, or Cell fails or overwrites another row.
-            Table table = oDoc.Tables.Add(range, dtable2.Rows.Count + 2, 7, ref oMissing, ref behavior);
+            Table table = oDoc.Tables.Add(range, children.Rows.Count + 2, 7, ref defaultBehavior, ref behavior);
             table.Borders.Enable = 1;
             table.Columns[1].Width = oDoc.Application.CentimetersToPoints(1.5f);
             table.Columns[3].Width = oDoc.Application.CentimetersToPoints(2.5f);
@@ -706,7 +706,7 @@ namespace McBank.Print
             table.Cell(2, 7).Range.Text = "Khách quan";
             int index;
             string wstr = "";
-            foreach (DataRow child in dtable2.Rows)
+            foreach (DataRow child in children.Rows)
             {
                 index = Convert.ToInt32(child["ChildOrderNo"]);
                 table.Cell(index + 2, 1).Range.Text = index.AsString();
@@ -729,10 +729,10 @@ namespace McBank.Print
         public static void NewPage(Document oDoc)
         {
             Range range = oDoc.Paragraphs.Last.Range;
-            object oMissing4 = WdCollapseDirection.wdCollapseEnd;
-            range.Collapse(ref oMissing4);
-            object oMissing5 = WdBreakType.wdPageBreak;
-            range.InsertBreak(ref oMissing5);
+            object direction = WdCollapseDirection.wdCollapseEnd;
+            range.Collapse(ref direction);
+            object breakType = WdBreakType.wdPageBreak;
+            range.InsertBreak(ref breakType);
         }
         /// <summary>
         /// Appends an empty paragraph after the end of the document. A positive SpaceSize sets the
@@ -741,8 +741,8 @@ namespace McBank.Print
         static void newLine(Document oDoc, int SpaceSize)
         {
             Range range = oDoc.Paragraphs.Last.Range;
-            object oMissing = WdCollapseDirection.wdCollapseEnd;
-            range.Collapse(ref oMissing);
+            object direction = WdCollapseDirection.wdCollapseEnd;
+            range.Collapse(ref direction);
             range.InsertParagraphAfter();
             if (SpaceSize > 0)
             {
