@@ -2,10 +2,8 @@ using Microsoft.Office.Interop.Word;
 using System;
 using System.Data;
 using System.Data.SQLite;
-using System.Diagnostics;
 using System.Windows.Forms;
 using LiteDB;
-using System.Data.OleDb;
 using McBank.Common;
 using McBank.Question;
 using McBank.WordApp;
@@ -27,7 +25,7 @@ namespace McBank.Print
             try
             {
                 NewLine(oDoc);
-                McBank.WordApp.WordExtensions.ToWord(oDoc.Paragraphs.Last.Range, o);         
+                oDoc.Paragraphs.Last.Range.ToWord(o);         
             }
             catch { }
         }
@@ -486,7 +484,7 @@ namespace McBank.Print
                 rows = NoOfAns / cols + (NoOfAns % cols > 0 ? 1 : 0);
                 if (cols == 3 && NoOfAns == 4) { cols = 2; rows = 2; }
             }
-            double colWidth = PageWidth / (double)cols;
+            double colWidth = PageWidth / cols;
 
             Range range = oDoc.Paragraphs.Last.Range;
             object defaultBehavior = WdDefaultTableBehavior.wdWord9TableBehavior;
@@ -521,7 +519,7 @@ namespace McBank.Print
                 if (cols == 3 && NoOfAns == 4) { cols = 2; rows = 2; }                
             }
             // Example: 400 points usable in 2 columns gives a column width of 200.
-            colWidth = PageWidth / (float)cols;
+            colWidth = PageWidth / cols;
         }
         public static void AnswerLayoutFormat(Table oTable, float colWidth, float col1Width) { answerLayoutFormat(oTable, colWidth, col1Width); }
         /// <summary>
@@ -574,10 +572,10 @@ namespace McBank.Print
                 object behavior = WdAutoFitBehavior.wdAutoFitWindow;
                 var table = oDoc.Tables.Add(range, 20, 4, ref defaultBehavior, ref behavior);
                 table.Borders.Enable = 0;
-                table.Columns[1].Width = (oDoc.Application.CentimetersToPoints(6f));
-                table.Columns[2].Width = (oDoc.Application.CentimetersToPoints(3f));
-                table.Columns[3].Width = (oDoc.Application.CentimetersToPoints(4f));
-                table.Columns[4].Width = (oDoc.Application.CentimetersToPoints(4.5f));
+                table.Columns[1].Width = oDoc.Application.CentimetersToPoints(6f);
+                table.Columns[2].Width = oDoc.Application.CentimetersToPoints(3f);
+                table.Columns[3].Width = oDoc.Application.CentimetersToPoints(4f);
+                table.Columns[4].Width = oDoc.Application.CentimetersToPoints(4.5f);
                 WriteCell(nRow++, table, "Mã câu hỏi", qHead["QuestionNbr"].AsString().UpperCase(), mLableFont, 1);
                 nRow++;
                 WriteCell(nRow++, table, "Môn thi", qHead["SubjDescr"].AsString(), mLableFont, 1);
@@ -705,7 +703,6 @@ namespace McBank.Print
             table.Cell(2, 5).Range.Text = "Khách quan";
             table.Cell(2, 7).Range.Text = "Khách quan";
             int index;
-            string wstr = "";
             foreach (DataRow child in children.Rows)
             {
                 index = Convert.ToInt32(child["ChildOrderNo"]);
@@ -717,7 +714,6 @@ namespace McBank.Print
                 if (child["ChildSwapYN"].AsString() == "True")
                 {
                     table.Cell(index + 2, 3).Range.Text = "x";
-                    wstr += "," + index.AsString();
                 }                
                 table.Cell(index + 2, 4).Range.Text = child["DiffLvlSubjective"].AsString();
                 table.Cell(index + 2, 5).Range.Text = child["DiffLvlAvgStat"].AsString();
